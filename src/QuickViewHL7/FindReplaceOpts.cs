@@ -519,7 +519,7 @@ namespace QuickViewHL7
                         // A lone placeholder child means the branch has not been built yet; it
                         // must be populated before descending, or the scan would read the
                         // placeholder's tag as node info.
-                        if (currentNode.Nodes.Count == 1 && (string)currentNode.Nodes[0].Tag == "<placeholder>")
+                        if (currentNode.Nodes.Count == 1 && currentNode.Nodes[0].Tag.ToString() == "<placeholder>")
                             _parentForm.PopulateNodeChildren(currentNode);
                         
                         return ScanBranch(currentNode.Nodes[0], maxCalls - 1, startPath);
@@ -588,6 +588,8 @@ namespace QuickViewHL7
         }
         
         private void DoReplace() {
+            // The typed terms are saved first, so the replacement is the one now in the dialog.
+            SaveContext();
             if (string.IsNullOrEmpty(ThisContext.SearchString))
                 return;
             TreeView tview = this._parentForm.EditorTreeView;
