@@ -72,9 +72,8 @@ namespace QuickViewHL7
                     if (!dir.Exists) dir.Create();
                 }
                 var vals = new XmlSerializer(typeof(ConfigProfile));
-                TextWriter wr = new StreamWriter(PathConfig);
-                vals.Serialize(wr,ActiveProfile);
-                wr.Close();
+                using (TextWriter wr = new StreamWriter(PathConfig))
+                    vals.Serialize(wr,ActiveProfile);
             }
         }
 

@@ -618,9 +618,10 @@ namespace QuickViewHL7
                 if (hitIndex > 0)
                     newStrVal = strval.Substring(0, hitIndex);
                 
-                // Only the first hit in the selected node is replaced. Example: "ABC^DEF" with
-                // search "C^D" and value "X" gives hitIndex 2 and "AB" + "X" + "EF" = "ABXEF".
-                newStrVal = newStrVal + ThisContext.ReplaceValue + strval.Substring(hitIndex + ThisContext.SearchString.Length);
+                // Only the first hit in the selected node is replaced, with the text now in the
+                // dialog, empty or not. Example: "ABC^DEF" with search "C^D" and value "X" gives
+                // hitIndex 2 and "AB" + "X" + "EF" = "ABXEF".
+                newStrVal = newStrVal + comboMRUReplace.Text + strval.Substring(hitIndex + ThisContext.SearchString.Length);
                 _parentForm.UpdateNodeValue(nodeInfo.MsgIndex, newStrVal);
             }
             // After replacing, the search moves on to the next hit, so repeated Replace presses

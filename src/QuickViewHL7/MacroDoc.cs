@@ -210,9 +210,8 @@ namespace QuickViewHL7
             int pos = macro.IndexOf("<qvm:includes",StringComparison.InvariantCultureIgnoreCase);
             if (pos < 1) return macro;
 
-            // The character just before the tag is dropped as well: a tag at 10 keeps characters 0
-            // to 8.
-            var outText = new StringBuilder(macro.Substring(0,pos - 1));
+            // Everything before the tag is kept: a tag at 10 keeps characters 0 to 9.
+            var outText = new StringBuilder(macro.Substring(0,pos));
             macro = macro.Substring(pos);
             var incNess = "";
             pos = macro.IndexOf("</qvm:includes",StringComparison.InvariantCultureIgnoreCase);
@@ -273,9 +272,10 @@ namespace QuickViewHL7
                         }
                     } catch (Exception ex)
                     {
-                        // A parse error keeps whatever was appended so far, drops the block, and
-                        // still appends the text that follows it.
+                        // A parse or read error keeps whatever was appended so far, drops the
+                        // block, still appends the text that follows it, and is told in MacroStatus.
                         Console.WriteLine(ex.Message);
+                        MacroStatus = "Failed; " + ex.Message;
                     }
                 }
             }

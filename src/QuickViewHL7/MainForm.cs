@@ -182,8 +182,10 @@ namespace QuickViewHL7
             if (macro.MacroStatus != "Header ok") return;
             LogThis("Macro: " + macro.MacroName);
             LogThis("Purpose: " + macro.Purpose);
+            string text = macro.InsertIncludes();
+            if (macro.MacroStatus != "Header ok") LogThis(macro.MacroStatus);
             var window = new Form { Text = macro.MacroName, ClientSize = new System.Drawing.Size(640, 480) };
-            window.Controls.Add(new WebBrowser { Dock = DockStyle.Fill, DocumentText = macro.InsertIncludes() });
+            window.Controls.Add(new WebBrowser { Dock = DockStyle.Fill, DocumentText = text });
             window.Show(this);
         }
 

@@ -41,6 +41,21 @@ namespace QuickViewHL7.Tests
                 Assert.Equal("ROE^JOHN", form.EditorHL7Message.GetElement(new HL7Index(2, 4, -1, -1)));
                 Assert.Equal("2.5 ROE^JOHN", form.EditorTreeView.Nodes[2].Nodes[4].Text);
                 Assert.Equal("2.9.1 DOE", Selected(form));
+
+                dialog.Controls["comboMRUReplace"].Text = "";
+                ((Button)dialog.Controls["btnReplace"]).PerformClick();
+                Assert.Equal("^JOHNNY", form.EditorHL7Message.GetElement(new HL7Index(2, 8, -1, -1)));
+            }
+        }
+
+        [Fact]
+        public void ReplaceOnADialogWithNoSavedSearchFindsTheFirstHit()
+        {
+            using (MainForm form = TestSupport.OpenSample())
+            {
+                AppConfig.Instance.ActiveProfile.MostRecentSearch = null;
+                ((Button)ShowDialog(form, "doe").Controls["btnReplace"]).PerformClick();
+                Assert.Equal("2.5.1 DOE", Selected(form));
             }
         }
 

@@ -46,7 +46,7 @@ namespace QuickViewHL7.Tests
         [Fact]
         public void IncludesBesideTheMacroAreInlinedAndMissingOnesAddNothing()
         {
-            string includes = "\n<qvm:includes xmlns:qvm='urn:qvm'><qvm:include name='lib.js' type='js'/>"
+            string includes = "<qvm:includes xmlns:qvm='urn:qvm'><qvm:include name='lib.js' type='js'/>"
                 + "<qvm:include name='look.css' type='css'/><qvm:include name='gone.js' type='js'/></qvm:includes>";
             var macro = new MacroDoc(WriteMacro("<html>" + includes + "<body></body></html>"));
             Assert.Equal("<html>\n<script type=\"text/javascript\">\nvar count = 0;\n</script>\n"
