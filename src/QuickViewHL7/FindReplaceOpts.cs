@@ -588,7 +588,8 @@ namespace QuickViewHL7
         }
         
         private void DoReplace() {
-            // The typed terms are saved first, so the replacement is the one now in the dialog.
+            // The typed terms are saved first, so the search is the one now in the dialog and
+            // ThisContext exists even when the dialog started without a saved search.
             SaveContext();
             if (string.IsNullOrEmpty(ThisContext.SearchString))
                 return;
