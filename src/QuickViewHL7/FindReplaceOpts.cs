@@ -281,7 +281,7 @@ namespace QuickViewHL7
             }
         }
 
-        public List<string> MRURepalces
+        public List<string> MRUReplaces
         {
             get
             {
@@ -366,10 +366,10 @@ namespace QuickViewHL7
             else
                 ThisContext.RecentSearches = MRUSearches;
             
-            if (MRURepalces.Count > 10)
-                ThisContext.RecentReplaces = MRURepalces.GetRange(0, 10);
+            if (MRUReplaces.Count > 10)
+                ThisContext.RecentReplaces = MRUReplaces.GetRange(0, 10);
             else
-                ThisContext.RecentReplaces = MRURepalces;
+                ThisContext.RecentReplaces = MRUReplaces;
             
             ThisContext.MatchCase = checkCase.Checked;
             ThisContext.UseRegex = checkRegex.Checked;
@@ -477,7 +477,7 @@ namespace QuickViewHL7
                 }
             }
             // Puts the saved search text back into the edit field after the scan.
-            string tmp = comboMRUSearch.Text = ThisContext.SearchString;
+            comboMRUSearch.Text = ThisContext.SearchString;
         }
 
         private string ScanBranch(TreeNode currentNode, int maxCalls, string startPath)
@@ -498,14 +498,13 @@ namespace QuickViewHL7
             // A missing element is treated as empty text so IndexOf has a string to scan.
             if (strval == null) strval = "";
 
-            int hitIndex = -1;
             if (checkRegex.Checked)
             {
                 throw new Exception("Regex find not implemented yet.");
             }
             // Ordinal comparison keeps matching byte-exact; OrdinalIgnoreCase is used when Match
             // case is off.
-            hitIndex = strval.IndexOf(ThisContext.SearchString, ThisContext.MatchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
+            int hitIndex = strval.IndexOf(ThisContext.SearchString, ThisContext.MatchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
 
             if (hitIndex > -1)
             {
@@ -611,8 +610,7 @@ namespace QuickViewHL7
             if (strval == null) strval = "";
             
             // for now, do match and replace within the selected node
-            int hitIndex = -1;
-            hitIndex = strval.IndexOf(ThisContext.SearchString, ThisContext.MatchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
+            int hitIndex = strval.IndexOf(ThisContext.SearchString, ThisContext.MatchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
             if (hitIndex > -1)
             {
                 string newStrVal = "";
