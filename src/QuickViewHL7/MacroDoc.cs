@@ -11,7 +11,7 @@ namespace QuickViewHL7
     /// </summary>
     public class MacroDoc
     {
-        #region Privates Fields
+        #region Private Fields
         private string _sourcePath;
         private string _sourceDir;
         private string _sourceDoc;
@@ -213,7 +213,7 @@ namespace QuickViewHL7
             // Everything before the tag is kept: a tag at 10 keeps characters 0 to 9.
             var outText = new StringBuilder(macro.Substring(0,pos));
             macro = macro.Substring(pos);
-            var incNess = "";
+            var includesBlock = "";
             pos = macro.IndexOf("</qvm:includes",StringComparison.InvariantCultureIgnoreCase);
             if (pos > 0)
             {
@@ -222,11 +222,11 @@ namespace QuickViewHL7
                 pos = macro.IndexOf(">",pos + 12);
                 if (pos > 0)
                 {
-                    incNess = macro.Substring(0, pos + 1);
+                    includesBlock = macro.Substring(0, pos + 1);
                     macro = macro.Substring(pos + 1);
                     try
                     {
-                        var doc = XElement.Parse(incNess);
+                        var doc = XElement.Parse(includesBlock);
                         if (doc.HasElements)
                         {
                             foreach (var el in doc.Elements())
@@ -255,14 +255,14 @@ namespace QuickViewHL7
                                         var incFile = new FileInfo(Path.Combine(_sourceDir,iname));
                                         if (incFile.Exists)
                                         {
-                                            var incNess2 = "";
+                                            var includeText = "";
                                             using (var reader = incFile.OpenText())
-                                                incNess2 = reader.ReadToEnd();
+                                                includeText = reader.ReadToEnd();
                                             // Only js and css content is wrapped in a tag; any
                                             // other type is inserted raw.
                                             if (itype == "js") outText.Append("\n<script type=\"text/javascript\">\n");
                                             else if (itype == "css") outText.Append("\n<style type=\"text/css\">\n");
-                                            outText.Append(incNess2);
+                                            outText.Append(includeText);
                                             if (itype == "js") outText.Append("\n</script>\n");
                                             else if (itype == "css") outText.Append("\n</style>\n");
                                         }
