@@ -1,7 +1,5 @@
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
-using System.Windows.Forms;
 namespace Ambiance
 {
     /// <summary>
@@ -13,17 +11,17 @@ namespace Ambiance
         public static GraphicsPath RoundRect(Rectangle Rectangle, int Curve)
         {
             GraphicsPath graphicsPath = new GraphicsPath();
-            int x4 = checked(Curve * 2);
+            int diameter = checked(Curve * 2);
             // Arcs run clockwise from top-left and the path joins them with straight edges. With
             // (0,0,100,40) and Curve 5, the boxes are 10x10 at (0,0), (90,0), (90,30) and (0,30).
-            graphicsPath.AddArc(new Rectangle(Rectangle.X, Rectangle.Y, x4, x4), -180f, 90f);
-            graphicsPath.AddArc(new Rectangle(checked(Rectangle.Width - x4 + Rectangle.X), Rectangle.Y, x4, x4), -90f, 90f);
-            graphicsPath.AddArc(checked(new Rectangle(Rectangle.Width - x4 + Rectangle.X, Rectangle.Height - x4 + Rectangle.Y, x4, x4)), 0f, 90f);
-            graphicsPath.AddArc(new Rectangle(Rectangle.X, checked(Rectangle.Height - x4 + Rectangle.Y), x4, x4), checked((float)(90.0 - 0.0)), checked((float)(180.0 - 90.0)));
+            graphicsPath.AddArc(new Rectangle(Rectangle.X, Rectangle.Y, diameter, diameter), -180f, 90f);
+            graphicsPath.AddArc(new Rectangle(checked(Rectangle.Width - diameter + Rectangle.X), Rectangle.Y, diameter, diameter), -90f, 90f);
+            graphicsPath.AddArc(checked(new Rectangle(Rectangle.Width - diameter + Rectangle.X, Rectangle.Height - diameter + Rectangle.Y, diameter, diameter)), 0f, 90f);
+            graphicsPath.AddArc(new Rectangle(Rectangle.X, checked(Rectangle.Height - diameter + Rectangle.Y), diameter, diameter), 90f, 90f);
             checked
             {
                 // Only the left edge needs an explicit line; the figure is left open.
-                graphicsPath.AddLine(new Point(Rectangle.X, Rectangle.Height - x4 + Rectangle.Y), new Point(Rectangle.X, Curve + Rectangle.Y));
+                graphicsPath.AddLine(new Point(Rectangle.X, Rectangle.Height - diameter + Rectangle.Y), new Point(Rectangle.X, Curve + Rectangle.Y));
             }
             return graphicsPath;
         }
@@ -31,14 +29,14 @@ namespace Ambiance
         {
             Rectangle Rectangle = new Rectangle(X,Y,Width,Height);
             GraphicsPath graphicsPath = new GraphicsPath();
-            int x4 = checked(Curve * 2);
-            graphicsPath.AddArc(new Rectangle(Rectangle.X, Rectangle.Y, x4, x4), -180f, 90f);
-            graphicsPath.AddArc(new Rectangle(checked(Rectangle.Width - x4 + Rectangle.X), Rectangle.Y, x4, x4), -90f, 90f);
-            graphicsPath.AddArc(checked(new Rectangle(Rectangle.Width - x4 + Rectangle.X, Rectangle.Height - x4 + Rectangle.Y, x4, x4)), 0f, 90f);
-            graphicsPath.AddArc(new Rectangle(Rectangle.X, checked(Rectangle.Height - x4 + Rectangle.Y), x4, x4), checked((float)(90.0 - 0.0)), checked((float)(180.0 - 90.0)));
+            int diameter = checked(Curve * 2);
+            graphicsPath.AddArc(new Rectangle(Rectangle.X, Rectangle.Y, diameter, diameter), -180f, 90f);
+            graphicsPath.AddArc(new Rectangle(checked(Rectangle.Width - diameter + Rectangle.X), Rectangle.Y, diameter, diameter), -90f, 90f);
+            graphicsPath.AddArc(checked(new Rectangle(Rectangle.Width - diameter + Rectangle.X, Rectangle.Height - diameter + Rectangle.Y, diameter, diameter)), 0f, 90f);
+            graphicsPath.AddArc(new Rectangle(Rectangle.X, checked(Rectangle.Height - diameter + Rectangle.Y), diameter, diameter), 90f, 90f);
             checked
             {
-                graphicsPath.AddLine(new Point(Rectangle.X, Rectangle.Height - x4 + Rectangle.Y), new Point(Rectangle.X, Curve + Rectangle.Y));
+                graphicsPath.AddLine(new Point(Rectangle.X, Rectangle.Height - diameter + Rectangle.Y), new Point(Rectangle.X, Curve + Rectangle.Y));
             }
             return graphicsPath;
         }
@@ -50,12 +48,12 @@ namespace Ambiance
         public static GraphicsPath RoundedTopRect(Rectangle Rectangle, int Curve)
         {
             var graphicsPath = new GraphicsPath();
-            int x4 = checked(Curve * 2);
-            graphicsPath.AddArc(new Rectangle(Rectangle.X, Rectangle.Y, x4, x4), -180f, 90f);
-            graphicsPath.AddArc(new Rectangle(checked(Rectangle.Width - x4 + Rectangle.X), Rectangle.Y, x4, x4), -90f, 90f);
+            int diameter = checked(Curve * 2);
+            graphicsPath.AddArc(new Rectangle(Rectangle.X, Rectangle.Y, diameter, diameter), -180f, 90f);
+            graphicsPath.AddArc(new Rectangle(checked(Rectangle.Width - diameter + Rectangle.X), Rectangle.Y, diameter, diameter), -90f, 90f);
             checked
             {
-                graphicsPath.AddLine(new Point(Rectangle.X + Rectangle.Width, Rectangle.Y + x4), new Point(Rectangle.X + Rectangle.Width, (Rectangle.Y + Rectangle.Height) - 1));
+                graphicsPath.AddLine(new Point(Rectangle.X + Rectangle.Width, Rectangle.Y + diameter), new Point(Rectangle.X + Rectangle.Width, (Rectangle.Y + Rectangle.Height) - 1));
                 graphicsPath.AddLine(new Point(Rectangle.X, (Rectangle.Height - 1) + Rectangle.Y), new Point(Rectangle.X, Rectangle.Y + Curve));
             }
             return graphicsPath;
