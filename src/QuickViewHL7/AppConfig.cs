@@ -40,9 +40,9 @@ namespace QuickViewHL7
             {
                 try
                 {
-                    var vals = new XmlSerializer(typeof(ConfigProfile));
+                    var serializer = new XmlSerializer(typeof(ConfigProfile));
                     using (var rdr = new FileStream(PathConfig, FileMode.Open))
-                        ActiveProfile = (ConfigProfile)vals.Deserialize(rdr);
+                        ActiveProfile = (ConfigProfile)serializer.Deserialize(rdr);
                 }
                 catch (Exception ex)
                 {
@@ -65,15 +65,15 @@ namespace QuickViewHL7
             if (ConfigPath.Length > 0) PathConfig = ConfigPath;
             if (!string.IsNullOrEmpty(PathConfig))
             {
-                var configDir = new FileInfo(PathConfig);
-                if (!configDir.Exists)
+                var configFile = new FileInfo(PathConfig);
+                if (!configFile.Exists)
                 {
-                    var dir = new DirectoryInfo(configDir.DirectoryName);
+                    var dir = new DirectoryInfo(configFile.DirectoryName);
                     if (!dir.Exists) dir.Create();
                 }
-                var vals = new XmlSerializer(typeof(ConfigProfile));
+                var serializer = new XmlSerializer(typeof(ConfigProfile));
                 using (TextWriter wr = new StreamWriter(PathConfig))
-                    vals.Serialize(wr,ActiveProfile);
+                    serializer.Serialize(wr,ActiveProfile);
             }
         }
 
@@ -151,16 +151,14 @@ namespace QuickViewHL7
                     }
 
                     buckets = xmlDoc.DocumentElement.SelectNodes("//DefaultBucket");
-                    string dfn;
+                    string defaultBucket;
                     if (buckets != null && buckets.Count > 0)
                     {
                         // Only the first DefaultBucket is used, and an empty one keeps the
                         // profile's default.
-                        dfn = buckets[0].InnerText;
-                        if (!string.IsNullOrEmpty(dfn)) ActiveProfile.DefaultBucket = dfn;
+                        defaultBucket = buckets[0].InnerText;
+                        if (!string.IsNullOrEmpty(defaultBucket)) ActiveProfile.DefaultBucket = defaultBucket;
                     }
-
-                    xmlDoc = null;
                 }
             } catch (Exception ex)
             {
