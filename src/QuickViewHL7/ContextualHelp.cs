@@ -1,9 +1,4 @@
 using System;
-using System.Net.NetworkInformation;
-using System.Runtime.CompilerServices;
-using System.Security.Permissions;
-using System.Xml.Serialization;
-using QuickViewHL7.DBSetup;
 namespace QuickViewHL7
 {
     public class ContextualHelp
